@@ -1,0 +1,11 @@
+using System;
+
+namespace EmbeddedAssemblies
+{
+    class AssemblyInfoAttribute:Attribute
+    {
+        public AssemblyInfoAttribute(String str)
+        {
+        }
+    }
+}

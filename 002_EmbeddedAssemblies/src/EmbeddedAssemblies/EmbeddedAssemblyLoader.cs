@@ -1,0 +1,63 @@
+using System;
+
+namespace EmbeddedAssemblies
+{
+    class EmbeddedAssemblyLoader
+    {
+        private static readonly System.Reflection.Assembly resourceAssembly;
+
+        static EmbeddedAssemblyLoader()
+        {
+            System.AppDomain.CurrentDomain.ResourceResolve += new System.ResolveEventHandler(ResolveResource);
+
+            System.AppDomain.CurrentDomain.AssemblyResolve += new System.ResolveEventHandler(ResolveAssembly);
+
+            System.Reflection.Assembly localAssembly = System.Reflection.Assembly.GetExecutingAssembly();
+            string name = getShortAssemblyName(localAssembly);
+            resourceAssembly = System.Reflection.Assembly.Load(name);
+        }
+        internal static void InitializeStatics() { }
+
+        private static System.Reflection.Assembly ResolveAssembly(object sender, System.ResolveEventArgs args)
+        {
+            System.Reflection.Assembly localAssembly = System.Reflection.Assembly.GetExecutingAssembly();
+            string assemblyName = getShortAssemblyName(localAssembly);
+            if (args.Name.StartsWith(assemblyName))
+            {
+                System.IO.Stream resStream = localAssembly.GetManifestResourceStream(assemblyName);
+                byte[] buffer = StreamBlobReader.c7132ff29b6d82b0cac9d89dbccd15cec(97, resStream);
+                return System.Reflection.Assembly.Load(buffer);
+            }
+
+            return null;
+        }
+
+        private static string getShortAssemblyName(System.Reflection.Assembly assembly)
+        {
+            string fullName = assembly.FullName;
+            int posIndex = fullName.IndexOf(',');
+            if (posIndex >= 0)
+            {
+                fullName = fullName.Substring(0, posIndex);
+            }
+            return fullName + '&';
+        }
+
+        private static System.Reflection.Assembly ResolveResource(object sender, System.ResolveEventArgs args)
+        {
+            if (resourceAssembly == null)
+            {
+                return resourceAssembly;
+            }
+            foreach (string item2 in resourceAssembly.GetManifestResourceNames())
+            {
+                if (item2 == args.Name)
+                {
+                    return resourceAssembly;
+                }
+            }
+            return null;
+        }
+
+    }
+}

@@ -1,0 +1,11 @@
+[assembly: A.AssemblyInfo((@"XAMLStudioControls"))]
+
+namespace A
+{
+    internal class AssemblyInfoAttribute : System.Attribute
+    {
+        public AssemblyInfoAttribute(string str)
+        {
+        }
+    }
+}

@@ -1,0 +1,28 @@
+using XAMLStudioControls.Enums;
+
+namespace XAMLStudioControls.Items {
+    public class ColorModelItem {
+        #region Variables
+
+        private ColorModel mColorModel;
+        private string mName;
+
+        #endregion // Variables
+
+        #region Contructors
+
+        public ColorModelItem(ColorModel model, string name) {
+            this.ColorModel = model;
+            this.Name = name;
+        }
+
+        #endregion // Contructors
+
+        #region Properties
+
+        public ColorModel ColorModel { get { return this.mColorModel; } set { this.mColorModel = value; } }
+        public string Name { get { return this.mName; } set { this.mName = value; } }
+
+        #endregion // Properties
+    }
+}
