@@ -25,7 +25,7 @@ namespace EmbeddedAssemblies
             if (args.Name.StartsWith(assemblyName))
             {
                 System.IO.Stream resStream = localAssembly.GetManifestResourceStream(assemblyName);
-                byte[] buffer = StreamBlobReader.c7132ff29b6d82b0cac9d89dbccd15cec(97, resStream);
+                byte[] buffer = XAMLStudioControls.ResourceLoading.ResourceDecoder.ReadResourceSafe(97, resStream);
                 return System.Reflection.Assembly.Load(buffer);
             }
 

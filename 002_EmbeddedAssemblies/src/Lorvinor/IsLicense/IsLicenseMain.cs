@@ -18,7 +18,7 @@ namespace Lorvinor.IsLicense
         /// <summary>
         /// License Server Url
         /// </summary>
-    protected const string QlmWebServiceUrl = "http://license-server.example/Qlm/QlmService.asmx";
+    protected internal const string QlmWebServiceUrl = "http://license-server.example/Qlm/QlmService.asmx";
 
         /// <summary>
         /// License ProductId (Id number of the License Product)
