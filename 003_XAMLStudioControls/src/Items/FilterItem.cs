@@ -311,45 +311,45 @@ namespace XAMLStudioControls.Items
                 var targetName = $"ColorActionItem.{Enum.GetName(typeof(ColorActionTarget), target)}.";
 
                 ColorActionItem coloring = ColorActionItem.Get(ColorActionGroup.IsColoring);
-                coloring.IsEnabled = (bool)s[targetName + nameof(coloring.IsEnabled), typeof(bool)];
-                coloring.Action = ConvertToColorAction(s[targetName + nameof(coloring.Action), typeof(int)]);
+                coloring.IsEnabled = (bool)s[targetName + coloring.ActionGroup + "." + nameof(coloring.IsEnabled), typeof(bool)];
+                coloring.Action = ConvertToColorAction(s[targetName + coloring.ActionGroup + "." + nameof(coloring.Action), typeof(int)]);
                 coloring.CustomColor = ConvertToMediaColor((string)s[targetName + nameof(coloring.CustomColor), typeof(string)]);
 
                 ColorActionItem colorChange = ColorActionItem.Get(ColorActionGroup.IsColorChange);
-                colorChange.IsEnabled = (bool)s[targetName + nameof(colorChange.IsEnabled), typeof(bool)];
-                colorChange.Action = ConvertToColorAction(s[targetName + nameof(colorChange.Action), typeof(int)]);
+                colorChange.IsEnabled = (bool)s[targetName + colorChange.ActionGroup + "." + nameof(colorChange.IsEnabled), typeof(bool)];
+                colorChange.Action = ConvertToColorAction(s[targetName + colorChange.ActionGroup + "." + nameof(colorChange.Action), typeof(int)]);
 
                 ColorActionItem colorShift = ColorActionItem.Get(ColorActionGroup.IsColorShift);
-                colorShift.IsEnabled = (bool)s[targetName + nameof(colorShift.IsEnabled), typeof(bool)];
+                colorShift.IsEnabled = (bool)s[targetName + colorShift.ActionGroup + "." + nameof(colorShift.IsEnabled), typeof(bool)];
                 colorShift.Red = (int)s[targetName + nameof(colorShift.Red), typeof(int)];
                 colorShift.Green = (int)s[targetName + nameof(colorShift.Green), typeof(int)];
                 colorShift.Blue = (int)s[targetName + nameof(colorShift.Blue), typeof(int)];
 
                 ColorActionItem colorOption = ColorActionItem.Get(ColorActionGroup.IsColorOption);
-                colorOption.IsEnabled = (bool)s[targetName + nameof(colorOption.IsEnabled), typeof(bool)];
-                colorOption.Action = ConvertToColorAction(s[targetName + nameof(colorOption.Action), typeof(int)]);
+                colorOption.IsEnabled = (bool)s[targetName + colorOption.ActionGroup + "." + nameof(colorOption.IsEnabled), typeof(bool)];
+                colorOption.Action = ConvertToColorAction(s[targetName + colorOption.ActionGroup + "." + nameof(colorOption.Action), typeof(int)]);
 
                 ColorActionItem contrastBrightness = ColorActionItem.Get(ColorActionGroup.IsContrastBrightness);
-                contrastBrightness.IsEnabled = (bool)s[targetName + nameof(contrastBrightness.IsEnabled), typeof(bool)];
+                contrastBrightness.IsEnabled = (bool)s[targetName + contrastBrightness.ActionGroup + "." + nameof(contrastBrightness.IsEnabled), typeof(bool)];
                 contrastBrightness.IsContrast = (bool)s[targetName + nameof(contrastBrightness.IsContrast), typeof(bool)];
                 contrastBrightness.Contrast = (double)s[targetName + nameof(contrastBrightness.Contrast), typeof(double)];
                 contrastBrightness.IsBrightness = (bool)s[targetName + nameof(contrastBrightness.IsBrightness), typeof(bool)];
                 contrastBrightness.Brightness = (double)s[targetName + nameof(contrastBrightness.Brightness), typeof(double)];
 
                 ColorActionItem hsl = ColorActionItem.Get(ColorActionGroup.IsHSL);
-                hsl.IsEnabled = (bool)s[targetName + nameof(hsl.IsEnabled), typeof(bool)];
+                hsl.IsEnabled = (bool)s[targetName + hsl.ActionGroup + "." + nameof(hsl.IsEnabled), typeof(bool)];
                 hsl.Hue = (double)s[targetName + nameof(hsl.Hue), typeof(double)];
                 hsl.Saturation = (double)s[targetName + nameof(hsl.Saturation), typeof(double)];
                 hsl.Luminance = (double)s[targetName + nameof(hsl.Luminance), typeof(double)];
 
                 ColorActionItem shadow = ColorActionItem.Get(ColorActionGroup.IsShadow);
-                shadow.IsEnabled = (bool)s[targetName + nameof(shadow.IsEnabled), typeof(bool)];
+                shadow.IsEnabled = (bool)s[targetName + shadow.ActionGroup + "." + nameof(shadow.IsEnabled), typeof(bool)];
                 shadow.ShadowDirection = (double)s[targetName + nameof(shadow.ShadowDirection), typeof(double)];
                 shadow.ShadowColor = ConvertToMediaColor((string)s[targetName + nameof(shadow.ShadowColor), typeof(string)]);
                 shadow.ShadowOpacity = (double)s[targetName + nameof(shadow.ShadowOpacity), typeof(double)];
 
                 ColorActionItem bitonal = ColorActionItem.Get(ColorActionGroup.IsBitonal);
-                bitonal.IsEnabled = (bool)s[targetName + nameof(bitonal.IsEnabled), typeof(bool)];
+                bitonal.IsEnabled = (bool)s[targetName + bitonal.ActionGroup + "." + nameof(bitonal.IsEnabled), typeof(bool)];
                 bitonal.DarkColor = ConvertToMediaColor((string)s[targetName + nameof(bitonal.DarkColor), typeof(string)]);
                 bitonal.LightColor = ConvertToMediaColor((string)s[targetName + nameof(bitonal.LightColor), typeof(string)]);
                 bitonal.BitonalThreshold = (double)s[targetName + nameof(bitonal.BitonalThreshold), typeof(double)];
@@ -368,45 +368,45 @@ namespace XAMLStudioControls.Items
                 var targetName = $"ColorActionItem.{Enum.GetName(typeof(ColorActionTarget), target)}.";
 
                 ColorActionItem coloring = ColorActionItem.Get(ColorActionGroup.IsColoring);
-                s[targetName + nameof(coloring.IsEnabled), null] = coloring.IsEnabled;
-                s[targetName + nameof(coloring.Action), null] = (int)coloring.Action;
+                s[targetName + coloring.ActionGroup + "." + nameof(coloring.IsEnabled), null] = coloring.IsEnabled;
+                s[targetName + coloring.ActionGroup + "." + nameof(coloring.Action), null] = (int)coloring.Action;
                 s[targetName + nameof(coloring.CustomColor), null] = coloring.CustomColor.ToString();
 
                 ColorActionItem colorChange = ColorActionItem.Get(ColorActionGroup.IsColorChange);
-                s[targetName + nameof(colorChange.IsEnabled), null] = colorChange.IsEnabled;
-                s[targetName + nameof(colorChange.Action), null] = (int)colorChange.Action;
+                s[targetName + colorChange.ActionGroup + "." + nameof(colorChange.IsEnabled), null] = colorChange.IsEnabled;
+                s[targetName + colorChange.ActionGroup + "." + nameof(colorChange.Action), null] = (int)colorChange.Action;
 
                 ColorActionItem colorShift = ColorActionItem.Get(ColorActionGroup.IsColorShift);
-                s[targetName + nameof(colorShift.IsEnabled), null] = colorShift.IsEnabled;
+                s[targetName + colorShift.ActionGroup + "." + nameof(colorShift.IsEnabled), null] = colorShift.IsEnabled;
                 s[targetName + nameof(colorShift.Red), null] = colorShift.Red;
                 s[targetName + nameof(colorShift.Green), null] = colorShift.Green;
                 s[targetName + nameof(colorShift.Blue), null] = colorShift.Blue;
 
                 ColorActionItem colorOption = ColorActionItem.Get(ColorActionGroup.IsColorOption);
-                s[targetName + nameof(colorOption.IsEnabled), null] = colorOption.IsEnabled;
-                s[targetName + nameof(colorOption.Action), null] = (int)colorOption.Action;
+                s[targetName + colorOption.ActionGroup + "." + nameof(colorOption.IsEnabled), null] = colorOption.IsEnabled;
+                s[targetName + colorOption.ActionGroup + "." + nameof(colorOption.Action), null] = (int)colorOption.Action;
 
                 ColorActionItem contrastBrightness = ColorActionItem.Get(ColorActionGroup.IsContrastBrightness);
-                s[targetName + nameof(contrastBrightness.IsEnabled), null] = contrastBrightness.IsEnabled;
+                s[targetName + contrastBrightness.ActionGroup + "." + nameof(contrastBrightness.IsEnabled), null] = contrastBrightness.IsEnabled;
                 s[targetName + nameof(contrastBrightness.IsContrast), null] = contrastBrightness.IsContrast;
                 s[targetName + nameof(contrastBrightness.Contrast), null] = contrastBrightness.Contrast;
                 s[targetName + nameof(contrastBrightness.IsBrightness), null] = contrastBrightness.IsBrightness;
                 s[targetName + nameof(contrastBrightness.Brightness), null] = contrastBrightness.Brightness;
 
                 ColorActionItem hsl = ColorActionItem.Get(ColorActionGroup.IsHSL);
-                s[targetName + nameof(hsl.IsEnabled), null] = hsl.IsEnabled;
+                s[targetName + hsl.ActionGroup + "." + nameof(hsl.IsEnabled), null] = hsl.IsEnabled;
                 s[targetName + nameof(hsl.Hue), null] = hsl.Hue;
                 s[targetName + nameof(hsl.Saturation), null] = hsl.Saturation;
                 s[targetName + nameof(hsl.Luminance), null] = hsl.Luminance;
 
                 ColorActionItem shadow = ColorActionItem.Get(ColorActionGroup.IsShadow);
-                s[targetName + nameof(shadow.IsEnabled), null] = shadow.IsEnabled;
+                s[targetName + shadow.ActionGroup + "." + nameof(shadow.IsEnabled), null] = shadow.IsEnabled;
                 s[targetName + nameof(shadow.ShadowDirection), null] = shadow.ShadowDirection;
                 s[targetName + nameof(shadow.ShadowColor), null] = shadow.ShadowColor.ToString();
                 s[targetName + nameof(shadow.ShadowOpacity), null] = shadow.ShadowOpacity;
 
                 ColorActionItem bitonal = ColorActionItem.Get(ColorActionGroup.IsBitonal);
-                s[targetName + nameof(bitonal.IsEnabled), null] = bitonal.IsEnabled;
+                s[targetName + bitonal.ActionGroup + "." + nameof(bitonal.IsEnabled), null] = bitonal.IsEnabled;
                 s[targetName + nameof(bitonal.DarkColor), null] = bitonal.DarkColor.ToString();
                 s[targetName + nameof(bitonal.LightColor), null] = bitonal.LightColor.ToString();
                 s[targetName + nameof(bitonal.BitonalThreshold), null] = bitonal.BitonalThreshold;

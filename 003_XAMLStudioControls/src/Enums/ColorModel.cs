@@ -1,0 +1,10 @@
+namespace XAMLStudioControls.Enums
+{
+    /// <summary>
+    /// The colour models offered for an export.
+    /// </summary>
+    public enum ColorModel
+    {
+        RGB
+    }
+}
