@@ -68,6 +68,29 @@ namespace Tests
         }
 
         [Fact]
+        public void OctreeMergesMoreColoursThanThePaletteHoldsIntoNearOnes()
+        {
+            using (var source = new Bitmap(64, 1, PixelFormat.Format24bppRgb))
+            {
+                source.SetResolution(96, 96);
+                for (var x = 0; x < 64; x++)
+                    source.SetPixel(x, 0, Color.FromArgb(x * 4, 255 - x * 4, 128));
+                using (var result = new EuclideanQuantizer(new OctreeQuantizer(), null).Convert(source, PixelFormat.Format4bppIndexed))
+                {
+                    var palette = result.Palette.Entries;
+                    Assert.InRange(palette.Distinct().Count(), 8, 16);
+                    var row = Row(result, 0);
+                    var worst = Enumerable.Range(0, 64).Max(x =>
+                    {
+                        var c = palette[(x & 1) == 0 ? row[x / 2] >> 4 : row[x / 2] & 15];
+                        return Math.Max(Math.Max(Math.Abs(c.R - x * 4), Math.Abs(c.G - (255 - x * 4))), Math.Abs(c.B - 128));
+                    });
+                    Assert.InRange(worst, 0, 8);
+                }
+            }
+        }
+
+        [Fact]
         public void ConvertTo1BitPacksBlackAndWhiteBits()
         {
             using (var source = new Bitmap(10, 1, PixelFormat.Format32bppArgb))
