@@ -78,8 +78,7 @@ namespace Lorvinor.BitmapHelper.Support
             var colors = new List<Color>();
             CollectColors(_Root, colors);
 
-            var format = bitsPerPixel == 1 ? PixelFormat.Format1bppIndexed
-                : bitsPerPixel == 4 ? PixelFormat.Format4bppIndexed : PixelFormat.Format8bppIndexed;
+            var format = bitsPerPixel == 4 ? PixelFormat.Format4bppIndexed : PixelFormat.Format8bppIndexed;
             ColorPalette palette;
             // ColorPalette has no public constructor, so it is taken from a throwaway bitmap.
             using (var temp = new Bitmap(1, 1, format))
@@ -88,7 +87,7 @@ namespace Lorvinor.BitmapHelper.Support
             }
             for (var i = 0; i < palette.Entries.Length; i++)
             {
-                palette.Entries[i] = colors.Count == 0 ? Color.Black : colors[i < colors.Count ? i : 0];
+                palette.Entries[i] = colors[i < colors.Count ? i : 0];
             }
             return palette;
         }
