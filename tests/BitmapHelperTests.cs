@@ -125,6 +125,23 @@ namespace Tests
             Assert.InRange(whitePixels(new FloydSteinbergDithering()), 100, 156);
         }
 
+        [Theory]
+        [InlineData(16)]
+        [InlineData(24)]
+        [InlineData(32)]
+        public void DitheringFromColumnOneGivesColumnZeroBelowItsShare(byte bpp)
+        {
+            // Two by two pixels: (1, 0) is grey 160 and takes black, so (0, 1) gets 3/16 of 160,
+            // 30, which a 5-5-5 word keeps as 24 (3 of 31).
+            var size = bpp / 8;
+            var pixels = new byte[4 * size];
+            if (bpp == 16) { pixels[2] = 0x94; pixels[3] = 0x52; }
+            else pixels[size] = pixels[size + 1] = pixels[size + 2] = 160;
+            fixed (byte* p = pixels)
+                new FloydSteinbergDithering().Disperse(p, 1, 0, bpp, 2 * size, 2, 2, Color.Black);
+            Assert.Equal(bpp == 16 ? new byte[] { 0x63, 0x0C } : new byte[] { 30, 30, 30 }, pixels.Skip(2 * size).Take(bpp == 16 ? 2 : 3));
+        }
+
         [Fact]
         public void ConvertRefusesANonIndexedFormat()
         {

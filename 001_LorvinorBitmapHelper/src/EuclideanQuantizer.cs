@@ -105,10 +105,13 @@ namespace Lorvinor.BitmapHelper
             
             var iSource = source;
             var srcRect = new Rectangle(0, 0, source.Width, source.Height); 
-            var srcLockMode = ImageLockMode.ReadWrite;
-            // The source is locked ReadWrite because dithering writes diffused error back into it.
+            var srcLockMode = _Dither != null ? ImageLockMode.ReadWrite : ImageLockMode.ReadOnly;
+            // The source is locked ReadWrite when dithering writes diffused error back into it.
             // With dithering on, the source bitmap's pixels are altered after UnlockBits.
-            var srcBitmapData = iSource.LockBits(srcRect, srcLockMode, source.PixelFormat);
+            // A 5-6-5 source is locked as 5-5-5, the one 16-bit layout that GetColor and the
+            // dithering read and write.
+            var srcLockFormat = source.PixelFormat == PixelFormat.Format16bppRgb565 ? PixelFormat.Format16bppRgb555 : source.PixelFormat;
+            var srcBitmapData = iSource.LockBits(srcRect, srcLockMode, srcLockFormat);
             var destBitmapData = result.LockBits(new Rectangle(0, 0, result.Width, result.Height), ImageLockMode.WriteOnly, result.PixelFormat);
             try
             {

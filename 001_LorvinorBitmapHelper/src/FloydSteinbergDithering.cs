@@ -72,7 +72,7 @@ namespace Lorvinor.BitmapHelper
                         // below-right. On the last row, the share meant for below is dropped.
                         if (((y + 1) < height))
                         {
-                            if (((x - 1) > 0))
+                            if (((x - 1) >= 0))
                             {
                                 // Stride is in bytes, so the pointer is cast to byte* before it is
                                 // moved down one row.
@@ -133,7 +133,7 @@ namespace Lorvinor.BitmapHelper
 
                         if (((y + 1) < height))
                         {
-                            if (((x - 1) > 0))
+                            if (((x - 1) >= 0))
                             {
                                 // The row below is reached by adding Stride after the 3-byte pixel
                                 // offset.
@@ -178,7 +178,7 @@ namespace Lorvinor.BitmapHelper
                         }
                         if ((y + 1) < height)
                         {
-                            if ((x - 1) > 0)
+                            if ((x - 1) >= 0)
                             {
                                 sourceB = (byte*)((int*)pixelSource + ((x - 1))) + stride;
                                 *sourceB = _GetAdding(*sourceB, backshift2 * 3 >> 4);

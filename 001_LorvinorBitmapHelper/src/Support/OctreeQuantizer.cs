@@ -37,7 +37,9 @@ namespace Lorvinor.BitmapHelper.Support
             _LeafCount = 0;
 
             var bpp = Image.GetPixelFormatSize(source.PixelFormat);
-            var data = source.LockBits(new Rectangle(0, 0, source.Width, source.Height), ImageLockMode.ReadOnly, source.PixelFormat);
+            // A 5-6-5 source is locked as 5-5-5, as Convert locks it.
+            var lockFormat = source.PixelFormat == PixelFormat.Format16bppRgb565 ? PixelFormat.Format16bppRgb555 : source.PixelFormat;
+            var data = source.LockBits(new Rectangle(0, 0, source.Width, source.Height), ImageLockMode.ReadOnly, lockFormat);
             try
             {
                 for (var y = 0; y < source.Height; y++)
