@@ -1,4 +1,5 @@
 using System;
+using System.Linq;
 using System.Windows.Media;
 using System.Xml.Linq;
 
@@ -11,8 +12,12 @@ namespace XAMLStudioControls.Extensions
             System.Drawing.Color systemColor;
             if (colorValue[0] == '#')
             {
-                int htmlColor = Convert.ToInt32(colorValue.Substring(1), 16);
-                if (colorValue.Length <= 7)
+                var hex = colorValue.Substring(1);
+                // #RGB and #ARGB stand for #RRGGBB and #AARRGGBB, each digit doubled.
+                if (hex.Length <= 4)
+                    hex = string.Concat(hex.Select(c => new string(c, 2)));
+                int htmlColor = Convert.ToInt32(hex, 16);
+                if (hex.Length <= 6)
                 {
                     htmlColor |= unchecked((int)0xFF000000);
                 }

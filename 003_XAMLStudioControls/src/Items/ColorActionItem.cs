@@ -324,6 +324,24 @@ namespace XAMLStudioControls.Items {
 
 		#endregion
 
+		#region ** Detach
+
+		/// <summary>
+		/// Takes all colour actions out, so that Get makes new ones, until Attach puts them back.
+		/// </summary>
+		internal static List<ColorActionItem> Detach() {
+			List<ColorActionItem> items = mDictionary.ToList();
+			mDictionary.Clear();
+			return items;
+		}
+
+		internal static void Attach(List<ColorActionItem> items) {
+			mDictionary.Clear();
+			mDictionary.AddRange(items);
+		}
+
+		#endregion
+
 		#region ** GetItem
 
 		private static ColorActionItem GetItem(ColorActionGroup actionGroup) {
@@ -364,6 +382,8 @@ namespace XAMLStudioControls.Items {
 		}
 
 		private GradientBrush DoActions(GradientBrush brush) {
+			// A copy is changed, as for a SolidColorBrush: the given brush may be shared or frozen.
+			brush = brush.Clone();
 			int count = brush.GradientStops.Count;
 			for (int i = 0; i < count; i++) {
 				GradientStop item = brush.GradientStops[i];

@@ -65,12 +65,18 @@ namespace XAMLStudioControls.Items
 
                     var filterNames = Directory.GetFiles(FiltersPath, "*.xml").Select(Path.GetFileNameWithoutExtension).ToList();
 
+                    // Each system filter below starts from its new file, on colour actions of its
+                    // own; the active ones and their target come back afterwards.
+                    var currentTarget = ColorActionItem.CurrentTarget;
+                    var currentItems = ColorActionItem.Detach();
+
                     if (filterNames.All(c => Path.GetFileName(c) != Constant.DisabledItemName))
                         filters.Add(Create(FilterType.System, Constant.DisabledItemName));
 
                     if (filterNames.All(c => Path.GetFileName(c) != Constant.HotItemName))
                     {
                         var item = Create(FilterType.SystemNotChangeable, Constant.HotItemName);
+                        item.Activate();
                         item.SetHot(ColorActionTarget.All);
                         item.SetHot(ColorActionTarget.Background);
                         item.SetHot(ColorActionTarget.Overlay);
@@ -82,6 +88,7 @@ namespace XAMLStudioControls.Items
                     if (filterNames.All(c => Path.GetFileName(c) != Constant.DisableItemName))
                     {
                         var item = Create(FilterType.SystemNotChangeable, Constant.DisableItemName);
+                        item.Activate();
                         item.SetDisable(ColorActionTarget.All);
                         item.SetDisable(ColorActionTarget.Background);
                         item.SetDisable(ColorActionTarget.Overlay);
@@ -93,6 +100,7 @@ namespace XAMLStudioControls.Items
                     if (filterNames.All(c => Path.GetFileName(c) != Constant.BlackColorItemName))
                     {
                         var item = Create(FilterType.SystemNotChangeable, Constant.BlackColorItemName);
+                        item.Activate();
                         item.SetColor(ColorActionTarget.All, "Black");
                         item.SetColor(ColorActionTarget.Background, "Black");
                         item.SetColor(ColorActionTarget.Overlay, "Black");
@@ -104,6 +112,7 @@ namespace XAMLStudioControls.Items
                     if (filterNames.All(c => Path.GetFileName(c) != Constant.WhiteColorItemName))
                     {
                         var item = Create(FilterType.SystemNotChangeable, Constant.WhiteColorItemName);
+                        item.Activate();
                         item.SetColor(ColorActionTarget.All, "White");
                         item.SetColor(ColorActionTarget.Background, "White");
                         item.SetColor(ColorActionTarget.Overlay, "White");
@@ -115,6 +124,7 @@ namespace XAMLStudioControls.Items
                     if (filterNames.All(c => Path.GetFileName(c) != Constant.RedColorItemName))
                     {
                         var item = Create(FilterType.SystemNotChangeable, Constant.RedColorItemName);
+                        item.Activate();
                         item.SetColor(ColorActionTarget.All, "Red");
                         item.SetColor(ColorActionTarget.Background, "Red");
                         item.SetColor(ColorActionTarget.Overlay, "Red");
@@ -126,6 +136,7 @@ namespace XAMLStudioControls.Items
                     if (filterNames.All(c => Path.GetFileName(c) != Constant.YellowColorItemName))
                     {
                         var item = Create(FilterType.SystemNotChangeable, Constant.YellowColorItemName);
+                        item.Activate();
                         item.SetColor(ColorActionTarget.All, "Yellow");
                         item.SetColor(ColorActionTarget.Background, "Yellow");
                         item.SetColor(ColorActionTarget.Overlay, "Yellow");
@@ -137,6 +148,7 @@ namespace XAMLStudioControls.Items
                     if (filterNames.All(c => Path.GetFileName(c) != Constant.GreenColorItemName))
                     {
                         var item = Create(FilterType.SystemNotChangeable, Constant.GreenColorItemName);
+                        item.Activate();
                         item.SetColor(ColorActionTarget.All, "Green");
                         item.SetColor(ColorActionTarget.Background, "Green");
                         item.SetColor(ColorActionTarget.Overlay, "Green");
@@ -148,6 +160,7 @@ namespace XAMLStudioControls.Items
                     if (filterNames.All(c => Path.GetFileName(c) != Constant.BlueColorItemName))
                     {
                         var item = Create(FilterType.SystemNotChangeable, Constant.BlueColorItemName);
+                        item.Activate();
                         item.SetColor(ColorActionTarget.All, "Blue");
                         item.SetColor(ColorActionTarget.Background, "Blue");
                         item.SetColor(ColorActionTarget.Overlay, "Blue");
@@ -155,6 +168,9 @@ namespace XAMLStudioControls.Items
                         item.Save();
                         filters.Add(item);
                     }
+
+                    ColorActionItem.Attach(currentItems);
+                    ColorActionItem.CurrentTarget = currentTarget;
 
                     foreach (var filterName in filterNames)
                     {

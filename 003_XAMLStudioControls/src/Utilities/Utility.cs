@@ -7,13 +7,14 @@ namespace XAMLStudioControls.Utilities
 	public static class Utility
 	{
 		/// <summary>
-		/// Folder that holds this assembly's file, taken from CodeBase as a local path.
+		/// Folder that holds this assembly's file, taken from the escaped CodeBase as a local path,
+		/// so that a '#' in a folder name isn't cut off as a URI fragment.
 		/// </summary>
 		public static string RuntimeDirectory
 		{
 			get
 			{
-				var urlCB = new Uri(Assembly.GetExecutingAssembly().CodeBase);
+				var urlCB = new Uri(Assembly.GetExecutingAssembly().EscapedCodeBase);
 				string pathCB = Path.GetDirectoryName(urlCB.LocalPath);
 				
 				return pathCB;

@@ -179,7 +179,7 @@ namespace XAMLStudioControls.View
         /// <param name="value"></param>
         private void SetSlider(double value)
         {
-            if (Value<0)
+            if (Value<=0)
             {
                 Angle = Value * -1;
             }

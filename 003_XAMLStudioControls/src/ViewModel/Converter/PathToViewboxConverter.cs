@@ -26,7 +26,9 @@ namespace XAMLStudioControls.ViewModel.Converter
             if (null == resourceInfo)
                 return Binding.DoNothing;
 
-            var viewBox = (Viewbox)XamlServices.Load(resourceInfo.Stream);
+            Viewbox viewBox;
+            using (var stream = resourceInfo.Stream)
+                viewBox = (Viewbox)XamlServices.Load(stream);
             // Every call loads a new Viewbox with a 26-unit margin on all sides, and uniform
             // stretch keeps the aspect ratio.
             viewBox.Margin = new Thickness(26d);
