@@ -61,11 +61,9 @@ namespace Lorvinor.BitmapHelper
         {
             // PixelFormat.Indexed is a flag bit, so masking tests for any indexed format.
             // Non-indexed formats are rejected before the result bitmap is allocated.
-            var dataFormat = outputFormat & PixelFormat.Indexed;
-            if (dataFormat != PixelFormat.Indexed)
+            if ((outputFormat & PixelFormat.Indexed) != PixelFormat.Indexed)
             {
-                var exceptionMessage = "Invalid output format!";
-                throw new Exception(exceptionMessage);
+                throw new Exception("Invalid output format!");
             }
             var width = source.Width;
             var height = source.Height;
@@ -99,11 +97,9 @@ namespace Lorvinor.BitmapHelper
                     colorPalette = _Quantizer.CreatePalette(source, 256,8);
                     break;
                 default:
-                    var exceptionMessage = "Destination pixel format not supported.";
-                    throw new Exception(exceptionMessage);
+                    throw new Exception("Destination pixel format not supported.");
             }
             
-            var iSource = source;
             var srcRect = new Rectangle(0, 0, source.Width, source.Height); 
             var srcLockMode = _Dither != null ? ImageLockMode.ReadWrite : ImageLockMode.ReadOnly;
             // The source is locked ReadWrite when dithering writes diffused error back into it.
@@ -111,15 +107,12 @@ namespace Lorvinor.BitmapHelper
             // A 5-6-5 source is locked as 5-5-5, the one 16-bit layout that GetColor and the
             // dithering read and write.
             var srcLockFormat = source.PixelFormat == PixelFormat.Format16bppRgb565 ? PixelFormat.Format16bppRgb555 : source.PixelFormat;
-            var srcBitmapData = iSource.LockBits(srcRect, srcLockMode, srcLockFormat);
+            var srcBitmapData = source.LockBits(srcRect, srcLockMode, srcLockFormat);
             var destBitmapData = result.LockBits(new Rectangle(0, 0, result.Width, result.Height), ImageLockMode.WriteOnly, result.PixelFormat);
             try
             {
                 var srcScan = (UInt32*)srcBitmapData.Scan0.ToPointer();
                 var destScan = (byte*)destBitmapData.Scan0.ToPointer();
-                
-            var w = source.Width;
-            var h = source.Height;
 
             var sourceBppSize = (Byte)Image.GetPixelFormatSize(source.PixelFormat);
             var srcColor = new byte[3];
@@ -127,15 +120,14 @@ namespace Lorvinor.BitmapHelper
             // add palettes
             result.Palette = colorPalette;
 
-            //Start loop
-            for (var y = 0; y < h; y++)
+            for (var y = 0; y < height; y++)
             {
                 // Rows are addressed through Stride because each row is padded. dest restarts on
                 // every row, so bit and nibble packing always begins at a row's first byte.
                 var src = (byte*)srcScan + (y * srcBitmapData.Stride);
-                var dest = (byte*)(destScan + (y* destBitmapData.Stride));
+                var dest = destScan + (y * destBitmapData.Stride);
 
-                for (var x = 0; x < w; x++)
+                for (var x = 0; x < width; x++)
                 {
                     // The pixel is read after earlier pixels have diffused error into it, so the
                     // cache key is the adjusted value.
@@ -194,7 +186,7 @@ namespace Lorvinor.BitmapHelper
                     // when it is looked up.
                     if (_Dither != null)
                     {
-                        _Dither.Disperse(src, x,y, sourceBppSize, srcBitmapData.Stride, w ,h, colorPalette.Entries[paletteIndex]);
+                        _Dither.Disperse(src, x,y, sourceBppSize, srcBitmapData.Stride, width, height, colorPalette.Entries[paletteIndex]);
                     }
                 }
             }
@@ -203,7 +195,7 @@ namespace Lorvinor.BitmapHelper
             {
                 if (source != null)
                 {
-                    iSource.UnlockBits(srcBitmapData);
+                    source.UnlockBits(srcBitmapData);
                 }
                 if (result != null)
                 {
@@ -226,7 +218,7 @@ namespace Lorvinor.BitmapHelper
             // This starts above the largest possible squared distance, 3 * 255 * 255 = 195075, so
             // the first entry always replaces it. Strict < keeps the lower index on ties. An empty
             // palette returns 0.
-            int temps = 195076;
+            int smallestDistance = 195076;
             var paletteIndex = 0;
             for (var i = 0; i < paletteEntries.Length; i++)
             {
@@ -236,10 +228,10 @@ namespace Lorvinor.BitmapHelper
 
                 // No square root is needed because squared distances order candidates the same
                 // way.
-                var tempss = (dr * dr) + (dg * dg) + (db * db);
-                if (tempss < temps)
+                var distance = (dr * dr) + (dg * dg) + (db * db);
+                if (distance < smallestDistance)
                 {
-                    temps = tempss;
+                    smallestDistance = distance;
                     paletteIndex = i;
                 }
             }
@@ -279,7 +271,7 @@ namespace Lorvinor.BitmapHelper
                 case 24:
                     {
                         // 24-bit pixels are stored as blue, green, red.
-                        var positionByte = (byte*)(pixelSource + (position * 3));
+                        var positionByte = pixelSource + (position * 3);
                         r = *(positionByte + 2);
                         g = *(positionByte + 1);
                         b = *positionByte;

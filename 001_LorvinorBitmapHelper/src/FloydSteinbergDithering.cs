@@ -4,7 +4,7 @@ using System.Drawing.Imaging;
 namespace Lorvinor.BitmapHelper
 {
     /// <summary>
-    /// Floyld steinberg dithering
+    /// Floyd-Steinberg dithering
     /// </summary>
     public unsafe class FloydSteinbergDithering : IDithering
     {
@@ -32,10 +32,10 @@ namespace Lorvinor.BitmapHelper
             GetColor(pixelSource, bpp, x, ref r, ref g, ref b, ref address);
 
             // This is the per-channel error, source minus chosen palette colour, in the range
-            // -255..255. backshift is red, backshift1 green and backshift2 blue.
-            var backshift = r - colorEntry.R;
-            var backshift1 = g - colorEntry.G;
-            var backshift2 = b - colorEntry.B;
+            // -255..255.
+            var redError = r - colorEntry.R;
+            var greenError = g - colorEntry.G;
+            var blueError = b - colorEntry.B;
             ushort* sourceWord;
             byte* sourceB;
 
@@ -60,9 +60,9 @@ namespace Lorvinor.BitmapHelper
                             // 40 adds 280 >> 4 = 17, and an error of -40 adds -280 >> 4 = -18.
                             // Only the top five bits of each channel are written back, so the
                             // word's top bit ends up cleared.
-                            r = _GetAdding(r, backshift * 7 >> 4);
-                            g = _GetAdding(g, backshift1 * 7 >> 4);
-                            b = _GetAdding(b, backshift2 * 7 >> 4);
+                            r = AddClamped(r, redError * 7 >> 4);
+                            g = AddClamped(g, greenError * 7 >> 4);
+                            b = AddClamped(b, blueError * 7 >> 4);
                             *sourceWord = (ushort)((r & 248) << 7 |
                                                 (g & 248) << 2 |
                                                 (b & 248) >> 3);
@@ -80,9 +80,9 @@ namespace Lorvinor.BitmapHelper
                                 r = (byte)(((*sourceWord & 31744) >> 7) * ChannelScale);
                                 g = (byte)(((*sourceWord & 992) >> 2) * ChannelScale);
                                 b = (byte)(((*sourceWord & 31) << 3) * ChannelScale);
-                                r = _GetAdding(r, backshift * 3 >> 4);
-                                g = _GetAdding(g, backshift1 * 3 >> 4);
-                                b = _GetAdding(b, backshift2 * 3 >> 4);
+                                r = AddClamped(r, redError * 3 >> 4);
+                                g = AddClamped(g, greenError * 3 >> 4);
+                                b = AddClamped(b, blueError * 3 >> 4);
                                 *sourceWord = (ushort)((r & 248) << 7 |
                                                     (g & 248) << 2 |
                                                     (b & 248) >> 3);
@@ -91,9 +91,9 @@ namespace Lorvinor.BitmapHelper
                             r = (byte)(((*sourceWord & 31744) >> 7) * ChannelScale);
                             g = (byte)(((*sourceWord & 992) >> 2) * ChannelScale);
                             b = (byte)(((*sourceWord & 31) << 3) * ChannelScale);
-                            r = _GetAdding(r, backshift * 5 >> 4);
-                            g = _GetAdding(g, backshift1 * 5 >> 4);
-                            b = _GetAdding(b, backshift2 * 5 >> 4);
+                            r = AddClamped(r, redError * 5 >> 4);
+                            g = AddClamped(g, greenError * 5 >> 4);
+                            b = AddClamped(b, blueError * 5 >> 4);
                             *sourceWord = (ushort)((r & 248) << 7 |
                                                 (g & 248) << 2 |
                                                 (b & 248) >> 3);
@@ -107,9 +107,9 @@ namespace Lorvinor.BitmapHelper
 
                                 // With weight 1/16, errors 0..15 add nothing and errors -15..-1
                                 // add -1.
-                                r = _GetAdding(r, backshift >> 4);
-                                g = _GetAdding(g, backshift1 >> 4);
-                                b = _GetAdding(b, backshift2 >> 4);
+                                r = AddClamped(r, redError >> 4);
+                                g = AddClamped(g, greenError >> 4);
+                                b = AddClamped(b, blueError >> 4);
                                 *sourceWord = (ushort)((r & 248) << 7 |
                                                     (g & 248) << 2 |
                                                     (b & 248) >> 3);
@@ -124,11 +124,11 @@ namespace Lorvinor.BitmapHelper
                         if ((x + 1) < width)
                         {
                             sourceB = pixelSource + (3 * (x + 1));
-                            *sourceB = _GetAdding(*sourceB, backshift2 * 7 >> 4);
+                            *sourceB = AddClamped(*sourceB, blueError * 7 >> 4);
                             sourceB++;
-                            *sourceB = _GetAdding(*sourceB, backshift1 * 7 >> 4);
+                            *sourceB = AddClamped(*sourceB, greenError * 7 >> 4);
                             sourceB++;
-                            *sourceB = _GetAdding(*sourceB, backshift * 7 >> 4);
+                            *sourceB = AddClamped(*sourceB, redError * 7 >> 4);
                         }
 
                         if (((y + 1) < height))
@@ -137,28 +137,28 @@ namespace Lorvinor.BitmapHelper
                             {
                                 // The row below is reached by adding Stride after the 3-byte pixel
                                 // offset.
-                                sourceB = (byte*)((((x - 1)) * 3 + pixelSource)) + stride;
-                                *sourceB = _GetAdding(*sourceB, backshift2 * 3 >> 4);
+                                sourceB = ((x - 1) * 3 + pixelSource) + stride;
+                                *sourceB = AddClamped(*sourceB, blueError * 3 >> 4);
                                 sourceB++;
-                                *sourceB = _GetAdding(*sourceB, backshift1 * 3 >> 4);
+                                *sourceB = AddClamped(*sourceB, greenError * 3 >> 4);
                                 sourceB++;
-                                *sourceB = _GetAdding(*sourceB, backshift * 3 >> 4);
+                                *sourceB = AddClamped(*sourceB, redError * 3 >> 4);
                             }
-                            sourceB = (byte*)((x) * 3 + pixelSource) + stride;
-                            *sourceB = _GetAdding(*sourceB, backshift2 * 5 >> 4);
+                            sourceB = (x * 3 + pixelSource) + stride;
+                            *sourceB = AddClamped(*sourceB, blueError * 5 >> 4);
                             sourceB++;
-                            *sourceB = _GetAdding(*sourceB, backshift1 * 5 >> 4);
+                            *sourceB = AddClamped(*sourceB, greenError * 5 >> 4);
                             sourceB++;
-                            *sourceB = _GetAdding(*sourceB, backshift * 5 >> 4);
+                            *sourceB = AddClamped(*sourceB, redError * 5 >> 4);
 
                             if ((x + 1) < width)
                             {
-                                sourceB = (byte*)(((x + 1) * 3 + pixelSource)) + stride;
-                                *sourceB = _GetAdding(*sourceB, backshift2 >> 4);
+                                sourceB = ((x + 1) * 3 + pixelSource) + stride;
+                                *sourceB = AddClamped(*sourceB, blueError >> 4);
                                 sourceB++;
-                                *sourceB = _GetAdding(*sourceB, backshift1 >> 4);
+                                *sourceB = AddClamped(*sourceB, greenError >> 4);
                                 sourceB++;
-                                *sourceB = _GetAdding(*sourceB, backshift >> 4);
+                                *sourceB = AddClamped(*sourceB, redError >> 4);
                             }
                         }
                         break;
@@ -170,38 +170,38 @@ namespace Lorvinor.BitmapHelper
                             // Only the first three bytes of each 4-byte pixel change. The fourth
                             // byte is left as it is.
                             sourceB = (byte*)((int*)pixelSource + (x + 1));
-                            *sourceB = _GetAdding(*sourceB, backshift2 * 7 >> 4);
+                            *sourceB = AddClamped(*sourceB, blueError * 7 >> 4);
                             sourceB++;
-                            *sourceB = _GetAdding(*sourceB, backshift1 * 7 >> 4);
+                            *sourceB = AddClamped(*sourceB, greenError * 7 >> 4);
                             sourceB++;
-                            *sourceB = _GetAdding(*sourceB, backshift * 7 >> 4);
+                            *sourceB = AddClamped(*sourceB, redError * 7 >> 4);
                         }
                         if ((y + 1) < height)
                         {
                             if ((x - 1) >= 0)
                             {
                                 sourceB = (byte*)((int*)pixelSource + ((x - 1))) + stride;
-                                *sourceB = _GetAdding(*sourceB, backshift2 * 3 >> 4);
+                                *sourceB = AddClamped(*sourceB, blueError * 3 >> 4);
                                 sourceB++;
-                                *sourceB = _GetAdding(*sourceB, backshift1 * 3 >> 4);
+                                *sourceB = AddClamped(*sourceB, greenError * 3 >> 4);
                                 sourceB++;
-                                *sourceB = _GetAdding(*sourceB, backshift * 3 >> 4);
+                                *sourceB = AddClamped(*sourceB, redError * 3 >> 4);
                             }
                             sourceB = (byte*)((int*)pixelSource + x) + stride;
-                            *sourceB = _GetAdding(*sourceB, backshift2 * 5 >> 4);
+                            *sourceB = AddClamped(*sourceB, blueError * 5 >> 4);
                             sourceB++;
-                            *sourceB = _GetAdding(*sourceB, backshift1 * 5 >> 4);
+                            *sourceB = AddClamped(*sourceB, greenError * 5 >> 4);
                             sourceB++;
-                            *sourceB = _GetAdding(*sourceB, backshift * 5 >> 4);
+                            *sourceB = AddClamped(*sourceB, redError * 5 >> 4);
 
                             if (x + 1 < width)
                             {
                                 sourceB = (byte*)((int*)pixelSource + ((x + 1))) + stride;
-                                *sourceB = _GetAdding(*sourceB, backshift2 >> 4);
+                                *sourceB = AddClamped(*sourceB, blueError >> 4);
                                 sourceB++;
-                                *sourceB = _GetAdding(*sourceB, backshift1 >> 4);
+                                *sourceB = AddClamped(*sourceB, greenError >> 4);
                                 sourceB++;
-                                *sourceB = _GetAdding(*sourceB, backshift >> 4);
+                                *sourceB = AddClamped(*sourceB, redError >> 4);
                             }
                         }
                         break;
@@ -212,15 +212,15 @@ namespace Lorvinor.BitmapHelper
         /// Adds value to a channel and clamps the sum to 0..255. For example, 250 + 17 gives 255
         /// and 5 - 18 gives 0.
         /// </summary>
-        private byte _GetAdding(int positionByte, int value)
+        private byte AddClamped(int channel, int value)
         {
-            if (((positionByte + value) >= 0))
+            if (((channel + value) >= 0))
             {
-                return ((positionByte + value) <= 255)
-                           ? (byte)(positionByte + value)
+                return ((channel + value) <= 255)
+                           ? (byte)(channel + value)
                            : (byte)255;
             }
-            return (byte)0;
+            return 0;
         }
 
         /// <summary>
@@ -252,7 +252,7 @@ namespace Lorvinor.BitmapHelper
                 case 24:
                     {
                         // 3L makes the offset arithmetic 64-bit.
-                        byte* ptr2 = (byte*)(pixelSource + position * 3L);
+                        byte* ptr2 = pixelSource + position * 3L;
                         r = *(ptr2 + 2);
                         g = *(ptr2 + 1);
                         b = *ptr2;
