@@ -13,7 +13,7 @@ namespace EmbeddedAssemblies
             System.AppDomain.CurrentDomain.AssemblyResolve += new System.ResolveEventHandler(ResolveAssembly);
 
             System.Reflection.Assembly localAssembly = System.Reflection.Assembly.GetExecutingAssembly();
-            string name = getShortAssemblyName(localAssembly);
+            string name = GetShortAssemblyName(localAssembly);
             resourceAssembly = System.Reflection.Assembly.Load(name);
         }
         internal static void InitializeStatics() { }
@@ -21,7 +21,7 @@ namespace EmbeddedAssemblies
         private static System.Reflection.Assembly ResolveAssembly(object sender, System.ResolveEventArgs args)
         {
             System.Reflection.Assembly localAssembly = System.Reflection.Assembly.GetExecutingAssembly();
-            string assemblyName = getShortAssemblyName(localAssembly);
+            string assemblyName = GetShortAssemblyName(localAssembly);
             if (args.Name.StartsWith(assemblyName))
             {
                 System.IO.Stream resStream = localAssembly.GetManifestResourceStream(assemblyName);
@@ -32,7 +32,7 @@ namespace EmbeddedAssemblies
             return null;
         }
 
-        private static string getShortAssemblyName(System.Reflection.Assembly assembly)
+        private static string GetShortAssemblyName(System.Reflection.Assembly assembly)
         {
             string fullName = assembly.FullName;
             int posIndex = fullName.IndexOf(',');
@@ -47,11 +47,11 @@ namespace EmbeddedAssemblies
         {
             if (resourceAssembly == null)
             {
-                return resourceAssembly;
+                return null;
             }
-            foreach (string item2 in resourceAssembly.GetManifestResourceNames())
+            foreach (string resourceName in resourceAssembly.GetManifestResourceNames())
             {
-                if (item2 == args.Name)
+                if (resourceName == args.Name)
                 {
                     return resourceAssembly;
                 }
