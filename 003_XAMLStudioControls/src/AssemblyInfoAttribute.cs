@@ -1,6 +1,6 @@
-[assembly: A.AssemblyInfo((@"XAMLStudioControls"))]
+[assembly: XAMLStudioControls.AssemblyInfo("XAMLStudioControls")]
 
-namespace A
+namespace XAMLStudioControls
 {
     internal class AssemblyInfoAttribute : System.Attribute
     {
