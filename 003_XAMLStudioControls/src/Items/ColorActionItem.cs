@@ -20,7 +20,7 @@ namespace XAMLStudioControls.Items {
 		private ColorActionItem() {
 		}
 
-		private static readonly List<ColorActionItem> mDictionary = new List<ColorActionItem>();
+		private static readonly List<ColorActionItem> mActionItems = new List<ColorActionItem>();
 
 		private static ColorActionItem _Items = new ColorActionItem();
 		public static ColorActionItem Items {
@@ -233,11 +233,11 @@ namespace XAMLStudioControls.Items {
 
 		#region ** DarkColor
 
-		private Color mDartColor = Colors.Black;
+		private Color mDarkColor = Colors.Black;
 		[DefaultValue(typeof(Color), "Black")]
 		public Color DarkColor {
-			get { return mDartColor; }
-			set { mDartColor = value; }
+			get { return mDarkColor; }
+			set { mDarkColor = value; }
 		}
 
 		#endregion
@@ -265,31 +265,31 @@ namespace XAMLStudioControls.Items {
 		#endregion
 
 		public ColorActionItem this[ColorActionGroup actionGroup] {
-			get { return mDictionary.FirstOrDefault(i => i.Target == ColorActionItem.CurrentTarget && i.ActionGroup == actionGroup); }
+			get { return mActionItems.FirstOrDefault(i => i.Target == ColorActionItem.CurrentTarget && i.ActionGroup == actionGroup); }
 		}
 
 		public static bool Any {
-			get { return mDictionary.Any(i => i.Target == CurrentTarget ? i.IsEnabled : false); }
+			get { return mActionItems.Any(i => i.Target == CurrentTarget && i.IsEnabled); }
 		}
 
 		#region ** DoActions
 
 		public static Brush DoActions(Brush brush, ColorActionTarget target) {
-			foreach (ColorActionItem item in mDictionary.Where(i => CheckTarget(i.Target, target) ? i.IsEnabled : false)) {
+			foreach (ColorActionItem item in mActionItems.Where(i => CheckTarget(i.Target, target) && i.IsEnabled)) {
 				brush = item.DoActions(brush);
 			}
 			return brush;
 		}
 
 		public static void DoActions(FrameworkElement element, ColorActionTarget target) {
-			foreach (ColorActionItem item in mDictionary.Where(i => CheckTarget(i.Target, target) ? i.IsEnabled : false))
+			foreach (ColorActionItem item in mActionItems.Where(i => CheckTarget(i.Target, target) && i.IsEnabled))
 				item.DoActions(element);
 		}
 
-		private static bool CheckTarget(ColorActionTarget currentTarget, ColorActionTarget target) {
+		private static bool CheckTarget(ColorActionTarget itemTarget, ColorActionTarget target) {
 			return CurrentTarget == ColorActionTarget.All
-					   ? currentTarget == ColorActionTarget.All
-					   : currentTarget == target;
+					   ? itemTarget == ColorActionTarget.All
+					   : itemTarget == target;
 		}
 
 		#endregion
@@ -330,14 +330,14 @@ namespace XAMLStudioControls.Items {
 		/// Takes all colour actions out, so that Get makes new ones, until Attach puts them back.
 		/// </summary>
 		internal static List<ColorActionItem> Detach() {
-			List<ColorActionItem> items = mDictionary.ToList();
-			mDictionary.Clear();
+			List<ColorActionItem> items = mActionItems.ToList();
+			mActionItems.Clear();
 			return items;
 		}
 
 		internal static void Attach(List<ColorActionItem> items) {
-			mDictionary.Clear();
-			mDictionary.AddRange(items);
+			mActionItems.Clear();
+			mActionItems.AddRange(items);
 		}
 
 		#endregion
@@ -345,9 +345,9 @@ namespace XAMLStudioControls.Items {
 		#region ** GetItem
 
 		private static ColorActionItem GetItem(ColorActionGroup actionGroup) {
-			ColorActionItem result = mDictionary.FirstOrDefault(i => i.Target == CurrentTarget && i.ActionGroup == actionGroup);
+			ColorActionItem result = mActionItems.FirstOrDefault(i => i.Target == CurrentTarget && i.ActionGroup == actionGroup);
 			if (result == null) {
-				mDictionary.Add(result = new ColorActionItem() {
+				mActionItems.Add(result = new ColorActionItem() {
 					ActionGroup = actionGroup,
 					Target = CurrentTarget
 				});
@@ -367,11 +367,10 @@ namespace XAMLStudioControls.Items {
 		private void DoActions(FrameworkElement element) {
 			switch (ActionGroup) {
 				case ColorActionGroup.IsShadow:
-					double opacity = ShadowOpacity / 100.0;
 					element.Effect = new DropShadowEffect() {
 						Direction = ShadowDirection,
 						Color = ShadowColor,
-						Opacity = opacity
+						Opacity = ShadowOpacity / 100.0
 					};
 					break;
 			}
@@ -565,12 +564,11 @@ namespace XAMLStudioControls.Items {
 		}
 
 		private Color HSLChange(Color color, double hueModifier, double saturationModifier, double luminosityModifier) {
-			HSLColor temp = new HSLColor((int)color.R, (int)color.G, (int)color.B);
-			System.Drawing.Color clr = System.Drawing.Color.FromArgb((int)color.A, (int)color.R, (int)color.G, (int)color.B);
+			HSLColor hslColor = new HSLColor(color.R, color.G, color.B);
 
-			double hue = temp.Hue;
-			double saturation = temp.Saturation;
-			double luminosity = temp.Luminosity;
+			double hue = hslColor.Hue;
+			double saturation = hslColor.Saturation;
+			double luminosity = hslColor.Luminosity;
 
 			hueModifier = hueModifier < 0 ? (hueModifier + ((int)(Math.Abs(hueModifier) / 360.0) + 1) * 360) % 360.0 : hueModifier % 360.0;
 			saturationModifier *= 255.0;
@@ -593,16 +591,16 @@ namespace XAMLStudioControls.Items {
 			if (luminosity > 255)
 				luminosity = 255;
 
-			temp.Hue = hue;
-			temp.Saturation = saturation;
-			temp.Luminosity = luminosity;
-			clr = (System.Drawing.Color)temp;
+			hslColor.Hue = hue;
+			hslColor.Saturation = saturation;
+			hslColor.Luminosity = luminosity;
+			System.Drawing.Color clr = hslColor;
 			return System.Windows.Media.Color.FromArgb(clr.A, clr.R, clr.G, clr.B);
 		}
 		#region ** IEnumerable<ColorActionItem> Members
 
 		public IEnumerator<ColorActionItem> GetEnumerator() {
-			return mDictionary.GetEnumerator();
+			return mActionItems.GetEnumerator();
 		}
 
 		#endregion
@@ -616,13 +614,13 @@ namespace XAMLStudioControls.Items {
 		#endregion
 
 		public static void DisableAll() {
-			foreach (ColorActionItem item in mDictionary.Where(i => i.IsEnabled))
+			foreach (ColorActionItem item in mActionItems.Where(i => i.IsEnabled))
 				item.IsEnabled = false;
 			Items.OnPropertyChanged("EnabledObjectsCount");
 		}
 
 		public static void ResetAll() {
-			foreach (ColorActionItem item in mDictionary) {
+			foreach (ColorActionItem item in mActionItems) {
 				System.ComponentModel.PropertyDescriptorCollection props = System.ComponentModel.TypeDescriptor.GetProperties(item);
 				foreach (System.ComponentModel.PropertyDescriptor prop in props) {
 					DefaultValueAttribute defaultValueAttribute = prop.Attributes[typeof(DefaultValueAttribute)] as DefaultValueAttribute;

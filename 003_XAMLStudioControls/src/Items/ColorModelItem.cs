@@ -9,14 +9,14 @@ namespace XAMLStudioControls.Items {
 
         #endregion // Variables
 
-        #region Contructors
+        #region Constructors
 
         public ColorModelItem(ColorModel model, string name) {
             this.ColorModel = model;
             this.Name = name;
         }
 
-        #endregion // Contructors
+        #endregion // Constructors
 
         #region Properties
 

@@ -15,14 +15,14 @@ namespace XAMLStudioControls.Items {
 
         #endregion // Variables
 
-        #region Contructors
+        #region Constructors
 
         public ColorPaletteItem(ColorPalette colorPalette, string name) {
             this.ColorPalette = colorPalette;
             this.Name = name;
         }
 
-        #endregion // Contructors
+        #endregion // Constructors
 
         #region Properties
 

@@ -12,13 +12,13 @@ namespace XAMLStudioControls.Items {
 
         #endregion // Variables
 
-        #region Contructors
+        #region Constructors
 
         public ColorPixelItem(PixelFormat pixelFormat) {
             this.PixelFormat = pixelFormat;
         }
 
-        #endregion // Contructors
+        #endregion // Constructors
 
         #region Properties
 
@@ -46,8 +46,7 @@ namespace XAMLStudioControls.Items {
 
         public PixelFormat PixelFormat { get { return this.mPixelFormat; } set { this.mPixelFormat = value; } }
         public int ColorCount{get{
-                var cnt = (int)System.Math.Pow(2, this.PixelFormat.BitsPerPixel);
-                return cnt;
+                return (int)System.Math.Pow(2, this.PixelFormat.BitsPerPixel);
             }
         }
 

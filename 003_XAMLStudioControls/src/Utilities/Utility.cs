@@ -14,10 +14,8 @@ namespace XAMLStudioControls.Utilities
 		{
 			get
 			{
-				var urlCB = new Uri(Assembly.GetExecutingAssembly().EscapedCodeBase);
-				string pathCB = Path.GetDirectoryName(urlCB.LocalPath);
-				
-				return pathCB;
+				var codeBase = new Uri(Assembly.GetExecutingAssembly().EscapedCodeBase);
+				return Path.GetDirectoryName(codeBase.LocalPath);
 			}
 		}
 	}

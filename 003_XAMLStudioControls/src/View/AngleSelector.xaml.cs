@@ -87,7 +87,7 @@ namespace XAMLStudioControls.View
         }
 
         /// <summary>
-        ///  3. When mouse is pressed, determine angle
+        /// When mouse is pressed, determine angle
         /// </summary>
         /// <param name="e"></param>
         protected override void OnMouseLeftButtonDown(MouseButtonEventArgs e)
@@ -104,7 +104,7 @@ namespace XAMLStudioControls.View
         }
 
         /// <summary>
-        /// 4. When mouse is moved and captured, determine angle
+        /// When mouse is moved and captured, determine angle
         /// </summary>
         /// <param name="e"></param>
         protected override void OnMouseMove(MouseEventArgs e)
@@ -141,18 +141,17 @@ namespace XAMLStudioControls.View
         private void SetAngle()
         {
             var pos = MousePositionVector;
-            var tol = Tolerances.NearZero(pos);
-            if (tol || !IsEnabled)
+            if (pos.NearZero() || !IsEnabled)
                 return;
 
             var angle = System.Math.Atan2(pos.Y, pos.X) * (180 / System.Math.PI);
-            double angle2;
+            double roundedAngle;
             if (Keyboard.IsKeyDown(Key.LeftShift) || Keyboard.IsKeyDown(Key.RightShift))
-                angle2 = System.Math.Round(angle/15)*15;
+                roundedAngle = System.Math.Round(angle/15)*15;
             else
-                angle2 = RoundingHelper.RoundAngle(angle);
+                roundedAngle = RoundingHelper.RoundAngle(angle);
 
-            Value = angle2;
+            Value = roundedAngle;
             SetSlider(Value);
         }
 
